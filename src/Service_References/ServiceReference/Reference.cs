@@ -18,6 +18,7 @@ namespace AppServerBridge.ServiceReference {
         object AS_DataRequest(string ProviderName, object[] Data);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://valrevia/IKGnGpiobWCF/AS_GetProviderNames", ReplyAction="http://valrevia/IKGnGpiobWCF/AS_GetProviderNamesResponse")]
+        [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
         object AS_GetProviderNames();
         
         [System.ServiceModel.OperationContractAttribute(Action="http://valrevia/IKGnGpiobWCF/AS_GetParams", ReplyAction="http://valrevia/IKGnGpiobWCF/AS_GetParamsResponse")]
