@@ -26,8 +26,7 @@ namespace AppServer
         public static ServiceHost Abrir(int port, string user, string password)
         {
             ServiceHost host = new AppServerHost(user, password);
-            host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + port + "/");
-            ValreviaDiscovery.KnownTypesBehavior.Apply(host.Description.Endpoints[0].Contract);
+            ValreviaDiscovery.KnownTypesBehavior.Apply(host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + port + "/").Contract);
             host.Open();
             return host;
         }

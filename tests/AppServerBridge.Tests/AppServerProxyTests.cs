@@ -32,11 +32,11 @@ namespace AppServerBridge.Tests
             host.Abort();
         }
 
-        int Login(string password = "secreta")
+        int Login()
         {
             object data;
             string error;
-            return proxy.ProgramLogin(new object[] { "ana", password }, out data, out error);
+            return proxy.ProgramLogin(new object[] { "ana", "secreta" }, out data, out error);
         }
 
         void Escribir(string proveedor, params object[][] filas)
