@@ -93,11 +93,7 @@ namespace AppServerBridge
             catch (System.TimeoutException e)
             {
                 InicializaServer();
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (result == null)
-                    return DBNull.Value;
-                else
-                    return result;
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + Message);
             }
 
             catch (Exception e)
@@ -651,10 +647,7 @@ namespace AppServerBridge
             catch (System.TimeoutException e)
             {
                 InicializaServer();
-                args = (object[])pDataIN;
-                int result = com.EjecutarSQL(args, out args2, out pStError);
-                pDataOUT = args2;
-                return result;
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + Message);
             }
 
             catch (Exception e)

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using AppServerBridge;
@@ -126,6 +127,27 @@ namespace AppServerBridge.Tests
             proxy.BuscarPathProgramaArreglo(new object[] { "ventas", "compras" }, "/r", "A", "ana", out rutas);
             Assert.Equal(new object[] { "ventas.exe /r", "compras.exe /r" }, (object[])rutas);
             Assert.Equal(3, proxy.GenerarRMT(new object[] { 1, 2, 3 }));
+        }
+
+        // el servidor queda esperando las tablas hasta despues del plazo del canal del proxy
+        void VenceElPlazo(Action llamada)
+        {
+            ((IContextChannel)typeof(AppServerProxy).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(proxy)).OperationTimeout = TimeSpan.FromSeconds(1);
+            lock (typeof(AppServer.AppServerService).GetField("Tablas", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
+            {
+                Assert.Throws<COMException>(llamada);
+            }
+        }
+
+        [Fact]
+        public void ApplyUpdatesAndEjecutarSQL_AreNotSentAgainAfterATimeout()
+        {
+            Login();
+            int errores;
+            VenceElPlazo(() => proxy.AS_ApplyUpdates("cajas", new object[] { new object[] { 2 } }, 0, out errores, ref owner));
+            object salida;
+            string error;
+            VenceElPlazo(() => proxy.EjecutarSQL(new object[] { "SELECT * FROM cajas" }, out salida, out error));
         }
 
         [Fact]
