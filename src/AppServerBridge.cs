@@ -366,14 +366,14 @@ namespace AppServerBridge
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
 
             catch (System.TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
 
             catch (Exception e)

@@ -61,6 +61,8 @@ namespace AppServerBridge.Tests
             Assert.Equal(1, proxy.ProgramLogin(new object[] { "ana", "mala" }, out data, out error));
             Assert.Equal("Usuario o clave incorrectos", error);
             Assert.Equal(0, Login());
+            host.Abort();
+            Assert.Equal(1, Login());
         }
 
         [Fact]
