@@ -11,7 +11,7 @@ namespace AppServerBridge
     [Guid("626BDD6E-6B97-43DE-B1D7-A2D26B892EB5")]
     public interface IAppServerProxy
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
         int Generic(Object pDataIN, out Object pDataOUT);
         System.DateTime BuscarFechaServidor();
@@ -34,26 +34,26 @@ namespace AppServerBridge
         Object g_data_in;
         Object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
         
         public AppServerProxy()
         { 
         }
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out  g_data_out, out g_Txterror) == 1)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
             }
         }
    
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ValreviaDiscovery.ServiceWrapper<AppServerBridge.ServiceReference.IAppServerService>(valueA, valueB).Channel;
+            g_host = host;
+            g_port = port;
+            com = new ValreviaDiscovery.ServiceWrapper<AppServerBridge.ServiceReference.IAppServerService>(host, port).Channel;
         }
      
 
