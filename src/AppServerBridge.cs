@@ -549,8 +549,7 @@ namespace AppServerBridge
             try
             {
                 object[] args = (object[])pDataIN;
-                int result = com.GenerarRMT(args);
-                return result;
+                return com.GenerarRMT(args);
             }
 
             catch (FaultException e)
